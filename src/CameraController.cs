@@ -46,6 +46,7 @@ public class CameraController : MonoBehaviour {
 		// 視野角の調查
 		if( CameraMode == CameraModes.MODE_GAMEOVER ) {
 			// ゲームオーバーモードの場合
+			TargetPos.x = GameCtrl.GetGameOverCamX( transform.position.y );
 			float nextSize = GetComponent<Camera>().orthographicSize * 0.8f + TargetPos.y * 0.2f;
 			if( nextSize < MinSize ) {
 				nextSize = MinSize;
