@@ -133,7 +133,7 @@ public static class Scenes
 			Sprite(effect, null);
 			EffectCtrl ctrl = effect.AddComponent<EffectCtrl>();
 			ctrl.nameSprite = "effect0" + i;
-			ctrl.Life = 1.0f;
+			ctrl.Life = 1.5f;
 			Resources.Add("Prefab/Effect0" + i, effect);
 			Resources.Add("Textures/effect", Art(ctrl.nameSprite + "_1"));
 			Resources.Add("Textures/effect", Art(ctrl.nameSprite + "_2"));
