@@ -62,8 +62,9 @@ public static class Program
 			Engine.Frame();
 			break;
 		case "click":
+			// A hidden button can't be tapped.
 			Button button = GameObject.Find(w[1])?.GetComponent<Button>();
-			if (button == null) {
+			if (button == null || !button.image.enabled) {
 				Console.WriteLine("no button " + w[1]);
 			} else {
 				button.onClick.Invoke();
