@@ -20,6 +20,8 @@ public static class Program
 
 	public static void Setup(string saveFolder, bool japanese, bool signedIn)
 	{
+		Screen.width = 640;
+		Screen.height = 1136;
 		Application.persistentDataPath = saveFolder;
 		Application.systemLanguage = japanese ? SystemLanguage.Japanese : SystemLanguage.English;
 		UnityEngine.Random.InitState(1);
