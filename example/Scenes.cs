@@ -194,7 +194,7 @@ public static class Scenes
 
 	static Camera MainCamera(float y, float size)
 	{
-		Camera cam = Obj("Main Camera", null, 0, y).AddComponent<Camera>();
+		Camera cam = Obj("Main Camera").AddComponent<Camera>();
 		cam.transform.position = new Vector3(0, y, -10);
 		cam.orthographicSize = size;
 		return cam;

@@ -78,7 +78,7 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		const float Touch = 0.02f;
+		const float TouchDistance = 0.02f;
 		internal static readonly HashSet<(Collider2D, Collider2D)> Contacts = new HashSet<(Collider2D, Collider2D)>();
 
 		// Moves the dynamic bodies from the lowest up, reports new contacts and pushes overlaps apart.
@@ -120,7 +120,7 @@ namespace UnityEngine
 			Vector2 a0 = mine.Min, a1 = mine.Max, b0 = other.Min, b1 = other.Max;
 			float ox = Mathf.Min(a1.x, b1.x) - Mathf.Max(a0.x, b0.x);
 			float oy = Mathf.Min(a1.y, b1.y) - Mathf.Max(a0.y, b0.y);
-			if (ox < -Touch || oy < -Touch) {
+			if (ox < -TouchDistance || oy < -TouchDistance) {
 				return;
 			}
 			// Pushed back along the shallower axis, then told of a new contact, then stopped where
