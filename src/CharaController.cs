@@ -398,12 +398,14 @@ public class CharaController : MonoBehaviour {
 			}
 		
 			// テキスト情報を更新する
-			textDebug.text =
-				transform.position.x.ToString() + ", " + transform.position.y.ToString() +
-				"\n" +
-				GetComponent<Rigidbody2D>().velocity.x.ToString() + ", " + GetComponent<Rigidbody2D>().velocity.y.ToString() +
-				"\n" +
-				GetComponent<Rigidbody2D>().position.x.ToString() + ", " + GetComponent<Rigidbody2D>().position.y.ToString();
+			if( textDebug != null ) {
+				textDebug.text =
+					transform.position.x.ToString() + ", " + transform.position.y.ToString() +
+					"\n" +
+					GetComponent<Rigidbody2D>().velocity.x.ToString() + ", " + GetComponent<Rigidbody2D>().velocity.y.ToString() +
+					"\n" +
+					GetComponent<Rigidbody2D>().position.x.ToString() + ", " + GetComponent<Rigidbody2D>().position.y.ToString();
+			}
 
 		} else {
 			GetComponent<SpriteRenderer>().color = new Color( 1, 1, 1, 1.0f );

@@ -62,7 +62,10 @@ public class GameTests
 	[Fact]
 	public void HeldCharacterFollowsTheFingerAndDropsOnlyOverTheTower()
 	{
-		using var play = Playing();
+		using var play = new Play("Scene02Game");
+		// A canvas with no TextDebug: the characters write no debug text.
+		UnityEngine.Object.Destroy(GameObject.Find("TextDebug"));
+		play.Run("frames 41");
 		CharaController held = Held();
 		Assert.Equal(0, held.CharaSize);
 		Assert.Contains("CatchS", play.Run("down 540 936"));
