@@ -75,6 +75,7 @@ public class CameraController : MonoBehaviour {
 			tex.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
 			tex.Apply();
 			byte[] imgData = tex.EncodeToPNG();
+			Destroy( tex );
 			// Overwrites the same ss.png on every request, the same file CaptureCamera writes.
 			FileStream stream = File.Open(Application.persistentDataPath + "/ss.png", FileMode.Create);
 			BinaryWriter bw = new BinaryWriter(stream);

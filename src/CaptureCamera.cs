@@ -26,6 +26,7 @@ public class CaptureCamera : MonoBehaviour {
 		tex.ReadPixels(new Rect(0f, 0f, CaptureWidth, CaptureHeight), 0, 0);
 		tex.Apply();
 		byte[] imgData = tex.EncodeToPNG();
+		Destroy( tex );
 		FileStream stream = File.Open(Application.persistentDataPath + "/ss.png", FileMode.Create);
 		BinaryWriter bw = new BinaryWriter(stream);
 		bw.Write(imgData);

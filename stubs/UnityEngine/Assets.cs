@@ -50,7 +50,7 @@ namespace UnityEngine
 		public Texture2D texture;
 	}
 
-	public class Texture
+	public class Texture : Object
 	{
 		public int width, height;
 	}

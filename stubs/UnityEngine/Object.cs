@@ -47,9 +47,12 @@ namespace UnityEngine
 			}
 		}
 
+		// An asset such as a texture holds no memory of the engine's here.
 		public static void Destroy(Object obj)
 		{
-			Engine.Destroyed.Add((GameObject)obj);
+			if (obj is GameObject go) {
+				Engine.Destroyed.Add(go);
+			}
 		}
 
 		public static Object FindObjectOfType(Type type)
