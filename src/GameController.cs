@@ -77,9 +77,6 @@ public class GameController : MonoBehaviour {
   private List<string> charalist;
   private int[] NumCharaLevels;
 
-  public GameController() {
-  }
-
   private void
   ListUpCharactors() {
     charalist = new List<string>();
@@ -307,13 +304,13 @@ public class GameController : MonoBehaviour {
     // Timer
     EnemyInterval -= Time.deltaTime;
     if (EnemyInterval <= 0) {
-      int Level2 = Level;
+      int EnemyLevel = Level;
       if (Level == 3) {
         // The int Range excludes its upper bound, so this gives enemy03, enemy04 or enemy05. Level
         // 0 gives "enemy00".
-        Level2 = UnityEngine.Random.Range (3, 6);
+        EnemyLevel = UnityEngine.Random.Range (3, 6);
       }
-      String key = string.Format("enemy{0:00}", Level2);
+      String key = string.Format("enemy{0:00}", EnemyLevel);
       Instantiate(Resources.Load("Prefab/"+key), new Vector3(), new Quaternion());
       EnemyInterval = UnityEngine.Random.Range(EnemyIntervalSec[Level]*0.75f, EnemyIntervalSec[Level]*1.25f);
     }
@@ -489,7 +486,7 @@ public class GameController : MonoBehaviour {
     // Add holding object
     int randint = UnityEngine.Random.Range(0, NumCharaLevels[Level]);
     UnityEngine.Object ResObj = Resources.Load("Prefab/Charactors/"+charalist[randint]);
-    objCursor = Instantiate(ResObj, new Vector3(3, 0, 00), new Quaternion()) as GameObject;
+    objCursor = Instantiate(ResObj, new Vector3(3, 0, 0), new Quaternion()) as GameObject;
     CharaController cc = objCursor.GetComponent<CharaController>();
     cc.Initialize(true, false);
 
@@ -589,7 +586,7 @@ public class GameController : MonoBehaviour {
 
   private void
   SetAspect() {
-    float aspect = (float)Screen.width / (float)Screen.height;
+    float aspect = (float)Screen.width / Screen.height;
     // Sets the visible width to 6.4 units, since width = 2 × size × aspect. An aspect of 0.5625
     // gives a size of about 5.69.
     float r = 6.4f / (2.0f * aspect);
