@@ -33,8 +33,7 @@ public class CameraController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// 目的座標に滑らかに移動する。
-		Vector3 position;
-		position = new Vector3();
+		Vector3 position = new Vector3();
 		// Moves 15% of the remaining distance each frame, e.g. from y 0 toward 10 gives 1.5, then
 		// 2.775; this is frame-rate dependent.
 		position.x = transform.position.x * 0.85f + TargetPos.x * 0.15f;
