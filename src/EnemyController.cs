@@ -87,14 +87,14 @@ public class EnemyController : MonoBehaviour
 
 		// Starts higher by the drop it will cover crossing half the view width at Angle, so it
 		// reaches yup near the centre.
-		var y = yup + Mathf.Sin( Angle*Mathf.PI/180.0f )*Mathf.Abs( wwidth );
+		var y = yup + Mathf.Sin( Angle*Mathf.Deg2Rad )*Mathf.Abs( wwidth );
 		if ( Random.Range( 0, 2 ) == 0 )
 		{
 			transform.position = new Vector3(  wwidth+1.0f, y, 0.0f );
 			Speed = new Vector2( -Random.Range( 0.8f, 1.2f )*BaseSpeed, 0.0f );
 			// Vertical speed is sin(Angle) times horizontal speed, e.g. Angle 30 and horizontal 2
 			// give -1 downward.
-			Speed.y = -Mathf.Sin( Angle*Mathf.PI/180.0f )*Mathf.Abs( Speed.x );
+			Speed.y = -Mathf.Sin( Angle*Mathf.Deg2Rad )*Mathf.Abs( Speed.x );
 			GetComponent<Rigidbody2D>().velocity = Speed;
 			transform.localScale = new Vector3( -1.0f, 1.0f, 1.0f );
 		}
@@ -102,7 +102,7 @@ public class EnemyController : MonoBehaviour
 		{
 			transform.position = new Vector3( -wwidth-1.0f, y, 0.0f );
 			Speed = new Vector2( Random.Range( 0.8f, 1.2f )*BaseSpeed, 0.0f );
-			Speed.y = -Mathf.Sin( Angle*Mathf.PI/180.0f )*Mathf.Abs( Speed.x );
+			Speed.y = -Mathf.Sin( Angle*Mathf.Deg2Rad )*Mathf.Abs( Speed.x );
 			GetComponent<Rigidbody2D>().velocity = Speed;
 			transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
 		}
@@ -246,7 +246,7 @@ public class EnemyController : MonoBehaviour
 		body.AddForce( Velo );
 
 		// ノックバック制御
-		if ( 0.0f < NumAttack )
+		if ( 0 < NumAttack )
 		{	// ノックバックさせる
 			NumAttack--;
 
