@@ -412,8 +412,8 @@ public class CharaController : MonoBehaviour {
 			
 			if( Broken == false ) {
 				// まだ壊れていない場合
-				float sin = transform.rotation.w;
-				if( sin < Mathf.Cos( 15.0f * Mathf.Deg2Rad ) ) {
+				float cos = transform.rotation.w;
+				if( cos < Mathf.Cos( 15.0f * Mathf.Deg2Rad ) ) {
 					// キャラが壊れた
 					SetBreak();
 				}
@@ -667,7 +667,7 @@ public class CharaController : MonoBehaviour {
 	public void EmitFukidashiGood() {
 		if( IsBench == true ) return;
 		
-		string[] balloon00 = new string[] {
+		string[] balloon_good = new string[] {
 			"balloon03",
 			"balloon04",
 			"balloon05"
@@ -687,7 +687,7 @@ public class CharaController : MonoBehaviour {
 		BaloonController balloonCtrl = fkdsh.GetComponent<BaloonController>();
 
 		// The chosen line is counted in GameController's statistics.
-		int rand = Random.Range( 0, balloon00.Length );
+		int rand = Random.Range( 0, balloon_good.Length );
 		switch( rand ) {
 			case 0:
 				GameController.CntSerifYeah++;
@@ -701,9 +701,9 @@ public class CharaController : MonoBehaviour {
 		}
 
 		if( ( FukidashiCount & 1 ) == 0 ) {
-			balloonCtrl.Initialize( balloon00[ rand ], balloon00[ rand ] );
+			balloonCtrl.Initialize( balloon_good[ rand ], balloon_good[ rand ] );
 		} else {
-			balloonCtrl.Initialize( balloon00[ rand ] + "_2", balloon00[ rand ] );
+			balloonCtrl.Initialize( balloon_good[ rand ] + "_2", balloon_good[ rand ] );
 		}
 		FukidashiCount ++;
 	}
@@ -712,7 +712,7 @@ public class CharaController : MonoBehaviour {
 	public void EmitFukidashiBad() {
 		if( IsBench == true ) return;
 		
-		string[] balloon01 = new string[] {
+		string[] balloon_bad = new string[] {
 			"balloon01",
 			"balloon02"
 		};
@@ -728,7 +728,7 @@ public class CharaController : MonoBehaviour {
 		fkdsh.transform.parent = transform;
 		BaloonController balloonCtrl = fkdsh.GetComponent<BaloonController>();
 
-		int rand = Random.Range( 0, balloon01.Length );
+		int rand = Random.Range( 0, balloon_bad.Length );
 		switch( rand ) {
 			case 0:
 				GameController.CntSerifOMG++;
@@ -739,9 +739,9 @@ public class CharaController : MonoBehaviour {
 		}
 
 		if( ( FukidashiCount & 1 ) == 0 ) {
-			balloonCtrl.Initialize( balloon01[ rand ], balloon01[ rand ] );
+			balloonCtrl.Initialize( balloon_bad[ rand ], balloon_bad[ rand ] );
 		} else {
-			balloonCtrl.Initialize( balloon01[ rand ] + "_2", balloon01[ rand ] );
+			balloonCtrl.Initialize( balloon_bad[ rand ] + "_2", balloon_bad[ rand ] );
 		}
 		FukidashiCount ++;
 	}
